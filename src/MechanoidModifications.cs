@@ -10,13 +10,9 @@ namespace MechanoidModifications
     [StaticConstructorOnStartup]
     public static class MechanoidModifications
     {
-        static readonly System.Type patchType;
-
         static MechanoidModifications()
         {
-            patchType = typeof(MechanoidModifications);
-            Harmony Harmony = new Harmony("MechanoidModifications");
-            Harmony.PatchAll();
+            new Harmony("MechanoidModifications").PatchAll();
         }
     }
 
