@@ -21,7 +21,7 @@ namespace MechanoidModifications
     /// result from the original is left unchanged.
     /// </summary>
     [HarmonyPatch(typeof(Pawn), "CurrentlyUsableForBills")]
-    internal class Patch
+    internal class CurrentlyUsableForBillsPatch
     {
         private static void Postfix(Pawn __instance, ref bool __result)
         {
@@ -39,7 +39,7 @@ namespace MechanoidModifications
     }
 
     [HarmonyPatch(typeof(FloatMenuMakerMap), "AddHumanlikeOrders")]
-    internal class Patch2
+    internal class AddHumanlikeOrdersPatch
     {
         /// <summary>
         /// Adds an extract option for each mechanoid corpse in the clicked cell when the pawn can
