@@ -45,12 +45,11 @@ namespace MechanoidModifications
 
         public static void TryHealRandomSelfRepair(Pawn pawn, string cause)
         {
-            Hediff hediff;
             // Only hediffs whose def is marked bad are candidates; with none, nothing is cured and
             // the countdown still resets.
             if ((from hd in pawn.health.hediffSet.hediffs
                  where hd.def.isBad
-                 select hd).TryRandomElement(out hediff))
+                 select hd).TryRandomElement(out Hediff hediff))
             {
                 HealthUtility.Cure(hediff);
             }

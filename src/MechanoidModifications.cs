@@ -29,7 +29,7 @@ namespace MechanoidModifications
             {
                     if (__instance.IsColonyMech && !__instance.Drafted)
                     {
-                        if (MechanitorUtility.GetMechWorkMode(__instance) == MechWorkModeDefOf.SelfShutdown)
+                        if (__instance.GetMechWorkMode() == MechWorkModeDefOf.SelfShutdown)
                         {
                             __result = true;
                     }
@@ -50,9 +50,7 @@ namespace MechanoidModifications
             IntVec3 c = IntVec3.FromVector3(clickPos);
             if (pawn.health.capacities.CapableOf(PawnCapacityDefOf.Manipulation))
             {
-				List<Thing> Things = GridsUtility.GetThingList(c, pawn.Map);
-
-                foreach (Thing item in Things)
+                foreach (Thing item in c.GetThingList(pawn.Map))
                 {
                     if (!(item is Corpse corpse))
                     {

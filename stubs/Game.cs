@@ -214,7 +214,7 @@ namespace RimWorld
 	public static class PawnCapacityDefOf { public static Def Manipulation = new(); }
 	public static class EffecterDefOf { public static Def MechRepairing; }
 	public static class SoundDefOf { public static Def RepairMech_Touch, Mechlink_Removed; }
-	public static class MechanitorUtility { public static Def GetMechWorkMode(Pawn mech) => mech.mechWorkMode; }
+	public static class MechanitorUtility { public static Def GetMechWorkMode(this Pawn mech) => mech.mechWorkMode; }
 	public static class FloatMenuUtility { public static FloatMenuOption DecoratePrioritizedTask(FloatMenuOption option, params object[] args) => option; }
 	public static class FloatMenuMakerMap
 	{
