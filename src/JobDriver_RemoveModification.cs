@@ -53,13 +53,13 @@ namespace MechanoidModifications
 
             // Work takes RemoveTicks (5000) of waiting beside the corpse before anything is
             // removed.
-            Toil toil = Toils_General.Wait(RemoveTicks, CorpseInd).WithProgressBarToilDelay(CorpseInd, false, -0.5f).WithEffect(() => EffecterDefOf.MechRepairing, CorpseInd).PlaySustainerOrSound(SoundDefOf.RepairMech_Touch);
-            toil.PlaySoundAtEnd(SoundDefOf.Mechlink_Removed);
-            toil.handlingFacing = true;
-            yield return toil;
+            Toil waitToil = Toils_General.Wait(RemoveTicks, CorpseInd).WithProgressBarToilDelay(CorpseInd, false, -0.5f).WithEffect(() => EffecterDefOf.MechRepairing, CorpseInd).PlaySustainerOrSound(SoundDefOf.RepairMech_Touch);
+            waitToil.PlaySoundAtEnd(SoundDefOf.Mechlink_Removed);
+            waitToil.handlingFacing = true;
+            yield return waitToil;
 
-            Toil toil2 = ToilMaker.MakeToil("MakeNewToils");
-            toil2.initAction = delegate
+            Toil removeToil = ToilMaker.MakeToil("MakeNewToils");
+            removeToil.initAction = delegate
             {
                 Pawn innerPawn = Corpse.InnerPawn;
                 List<Hediff> hediffs = innerPawn.health.hediffSet.hediffs;
@@ -79,8 +79,8 @@ namespace MechanoidModifications
                     }
                 }
             };
-            toil2.defaultCompleteMode = ToilCompleteMode.Instant;
-            yield return toil2;
+            removeToil.defaultCompleteMode = ToilCompleteMode.Instant;
+            yield return removeToil;
 
         }
     }
